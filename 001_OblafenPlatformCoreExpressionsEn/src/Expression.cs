@@ -153,12 +153,12 @@ namespace Oblafen.Platform.Core.Expressions.Engine
 				// Values are copied from each variable's Value property, which the caller must set
 				// first. ExpressionEngine.Evaluate does this.
 				VariableValuesCollection values = _variables.FillVariableValues(_expressionTree);
-				Oblafen.Platform.Core.OblafenSystem.Types.DateAndTimeTypeHelper.PrepareDateTimeValues(values);
+				DateAndTimeTypeHelper.PrepareDateTimeValues(values);
 				value = _expressionTree.Evaluate(values);
 
 				if (targetType != null && value != null)
 				{
-					value = Oblafen.Platform.Core.OblafenSystem.Types.DateAndTimeTypeHelper.TryExtractDateTimeValue(value);
+					value = DateAndTimeTypeHelper.TryExtractDateTimeValue(value);
 					object convertedValue;
 					bool convertSucceeded = SystemDataTypeConversions.TryCoerceTo(value, targetType, null, out convertedValue);
 

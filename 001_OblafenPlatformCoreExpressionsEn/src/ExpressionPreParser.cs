@@ -75,7 +75,7 @@ namespace Oblafen.Platform.Core.Expressions.Engine
                     }
                     else if (ids.Count == 0)
                     {
-                        string message = string.Format(CultureInfo.CurrentCulture, Oblafen.Platform.Core.Expressions.Engine.Properties.Resources.VariableNotFoundWithArgument, variableName); 
+                        string message = string.Format(CultureInfo.CurrentCulture, Oblafen.Platform.Core.Expressions.Engine.Properties.Resources.VariableNotFoundWithArgument, variableName, expressionString, pos); 
                         ParseError parseError = new ParseError(message, pos);
                         errors.Add(parseError);
                         normalizedStringBuilder.Append(new string(expressionCharArray, pos, variableName.Length));

@@ -1,6 +1,6 @@
 using System.Globalization;
 using System;
-using USP = USP.Express.Pro.Operators;
+using UspOperators = USP.Express.Pro.Operators;
 
 namespace Oblafen.Platform.Core.Expressions.Engine.Operators
 {
@@ -9,7 +9,7 @@ namespace Oblafen.Platform.Core.Expressions.Engine.Operators
     /// operator so that decimal types are supported in addition to the types
     /// already supported.
     /// </summary>
-    internal class MultiplyOperator : USP.MultiplyOperator
+    internal class MultiplyOperator : UspOperators.MultiplyOperator
     {
         #region Public Methods
 

@@ -1,6 +1,6 @@
 using System;
 using System.Globalization;
-using USP = USP.Express.Pro;
+using UspPro = USP.Express.Pro;
 using Oblafen.Platform.Core.Expressions.Engine.Properties;
 namespace Oblafen.Platform.Core.Expressions.Engine.Operators
 {
@@ -9,7 +9,7 @@ namespace Oblafen.Platform.Core.Expressions.Engine.Operators
     /// operator so that the decimal types can be added, as well as 
     /// the types already supported. 
     /// </summary>
-    internal class PlusOperator : USP.Operators.PlusOperator
+    internal class PlusOperator : UspPro.Operators.PlusOperator
     {
         #region Public Methods
         
@@ -57,7 +57,7 @@ namespace Oblafen.Platform.Core.Expressions.Engine.Operators
                     return DateAndTimeTypeHelper.PrepareDateTimeValue(dt.Add(ts), tz);
                 }
             }
-            catch (ArgumentOutOfRangeException) { throw new USP.Exceptions.ArgumentOutOfRangeException(); }
+            catch (ArgumentOutOfRangeException) { throw new UspPro.Exceptions.ArgumentOutOfRangeException(); }
             // Reached when no time branch returned, including a time span paired with something
             // that is neither a span nor a date.
             if (BinaryOperatorHelper.DecimalParameters(values))
