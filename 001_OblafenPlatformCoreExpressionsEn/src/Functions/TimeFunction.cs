@@ -1035,4 +1035,239 @@ namespace Oblafen.Platform.Core.Expressions.Engine.Functions
         }
         #endregion
     }
+
+    /// <summary>
+    /// Gets the timespan from the provided Days value.
+    /// </summary>
+    internal class FromDaysFunction : Function
+    {
+        public FromDaysFunction()
+            : base()
+        {
+        }
+
+        #region Public Properties
+
+        /// <summary>
+        /// Gets the name.
+        /// </summary>
+        public override string Name
+        {
+            get
+            {
+                return "FromDays";
+            }
+        }
+
+        /// <summary>
+        /// Gets the syntax.
+        /// </summary>
+        public override string Syntax
+        {
+            get { return "FromDays(days)"; }
+        }
+
+        /// <summary>
+        /// Gets the description.
+        /// </summary>
+        public override string Description
+        {
+            get
+            {
+                return Oblafen.Platform.Core.Expressions.Engine.Properties.Resources.FromDaysFunctionDescription;
+            }
+        }
+
+        /// <summary>
+        /// Gets the group.
+        /// </summary>
+        public override GroupType Group
+        {
+            get { return GroupType.Duration; }
+        }
+
+        /// <summary>
+        /// Gets the return type.
+        /// </summary>
+        /// <param name="Types">
+        /// The Types.
+        /// </param>
+        /// <returns>
+        /// The type.
+        /// </returns>
+        public override Type GetReturnType(Type[] Types)
+        {
+            return typeof(TimeSpan);
+        }
+        #endregion
+
+        #region Protected Methods
+
+        /// <summary>
+        /// Gets a value indicating whether the input type is supported.
+        /// </summary>
+        /// <param name="Type">
+        /// The input type.
+        /// </param>
+        /// <param name="Index">
+        /// The input index.
+        /// </param>
+        /// <returns>
+        /// True if the type is supported; otherwise, false.
+        /// </returns>
+        protected override bool InputTypeSupported(Type Type, int Index)
+        {
+            // Any input that converts to double is accepted, so integer and decimal inputs also
+            // work.
+            return Index == 0 && TypeConverter.CanConvert(Type, typeof(double));
+        }
+
+        /// <summary>
+        /// Gets the timespan.
+        /// </summary>
+        /// <param name="Values">
+        /// The values.
+        /// </param>
+        /// <returns>
+        /// The value.
+        /// </returns>
+        public override object Evaluate(object[] Values)
+        {
+            double days = 0;
+            try
+            {
+                // Converted with the current culture, unlike Abs, which uses the invariant
+                // culture.
+                days = Convert.ToDouble(Values[0]);
+            }
+            catch
+            {
+                throw new InvalidArgumentException();
+            }
+
+            TimeSpan timeSpan;
+
+            try
+            {
+                // For example 1.5 becomes 1 day 12 hours. Values beyond the TimeSpan range
+                // overflow, and NaN throws ArgumentException, which this block does not catch.
+                timeSpan = TimeSpan.FromDays(days);
+            }
+            catch (OverflowException)
+            {
+                // An overflow is reported as the library's out-of-range error rather than an
+                // invalid argument.
+                throw new USP.Express.Pro.Exceptions.ArgumentOutOfRangeException();
+            }
+
+            return timeSpan;
+        }
+        #endregion
+    }
+
+    /// <summary>
+    /// The Time function: the time part of a date written as a string, in the long time format of
+    /// the current culture.
+    /// </summary>
+    internal class TimeFunction : Function
+    {
+        #region Public Properties
+
+        /// <summary>
+        /// Gets the name.
+        /// </summary>
+        public override string Name
+        {
+            get { return "Time"; }
+        }
+
+        /// <summary>
+        /// Gets the syntax.
+        /// </summary>
+        public override string Syntax
+        {
+            get { return "Time(date)"; }
+        }
+
+        /// <summary>
+        /// Gets the description.
+        /// </summary>
+        public override string Description
+        {
+            get
+            {
+                return Oblafen.Platform.Core.Expressions.Engine.Properties.Resources.TimeFunctionDescription;
+            }
+        }
+
+        /// <summary>
+        /// Gets the group.
+        /// </summary>
+        public override GroupType Group
+        {
+            get { return GroupType.Date; }
+        }
+
+        /// <summary>
+        /// Gets the return type.
+        /// </summary>
+        /// <param name="Types">
+        /// The Types.
+        /// </param>
+        /// <returns>
+        /// The type.
+        /// </returns>
+        public override Type GetReturnType(Type[] Types)
+        {
+            return typeof(string);
+        }
+
+        #endregion
+        #region Protected Methods
+
+        /// <summary>
+        /// Gets a value indicating whether the input type is supported.
+        /// </summary>
+        /// <param name="Type">
+        /// The input type.
+        /// </param>
+        /// <param name="Index">
+        /// The input index.
+        /// </param>
+        /// <returns>
+        /// True if the type is supported; otherwise, false.
+        /// </returns>
+        protected override bool InputTypeSupported(Type Type, int Index)
+        {
+            // Only one date argument is accepted.
+            return Index == 0 && DateAndTimeTypeHelper.IsDateTime(Type);
+        }
+
+        /// <summary>
+        /// Evaluate the Time function.
+        /// </summary>
+        /// <param name="Values">
+        /// The values.
+        /// IV0 is the date.
+        /// </param>
+        /// <returns>
+        /// The result.
+        /// </returns>
+        public override object Evaluate(object[] Values)
+        {
+            DateTime date;
+            try
+            {
+                date = DateAndTimeTypeHelper.GetDateTime(Values[0]);
+            }
+            catch
+            {
+                throw new InvalidArgumentException();
+            }
+
+            // The time is read from the wall-clock time in the date's own time zone.
+            return date.ToString("T", System.Globalization.CultureInfo.CurrentCulture);
+        }
+        #endregion
+    }
 }
