@@ -80,7 +80,7 @@ namespace Oblafen.Platform.Core.Expressions.Engine
         /// </summary>
         public TimeZoneTime SpecifyTimeZone(TimeZoneInfo newTimeZone)
         {
-            return new TimeZoneTime(this.time, newTimeZone);
+            return new TimeZoneTime(DateTime.SpecifyKind(this.time, DateTimeKind.Unspecified), newTimeZone);
         }
 
         public override string ToString()
