@@ -58,7 +58,16 @@ namespace ExpressionEngineExample
                 return 1;
             }
 
-            object value = engine.Evaluate(result.Expression);
+            object value;
+            try
+            {
+                value = engine.Evaluate(result.Expression);
+            }
+            catch (Exception exception)
+            {
+                Console.WriteLine("Evaluation failed: " + exception.Message);
+                return 1;
+            }
             Console.WriteLine("Value: " + Convert.ToString(value, CultureInfo.InvariantCulture));
             Console.WriteLine("Unparsed: " + engine.Unparse(result.Expression));
             Console.WriteLine("XML: " + engine.SaveToXml(result.Expression));
