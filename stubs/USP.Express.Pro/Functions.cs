@@ -278,7 +278,10 @@ namespace USP.Express.Pro.Functions
 
         public override object Evaluate(object[] Values)
         {
-            return Compute(Convert.ToString(Values[0], CultureInfo.InvariantCulture));
+            // Not Convert.ToString: a value of a type declared object may be a date wrapper whose
+            // IConvertible.ToString refuses; its own ToString() is used instead.
+            IFormattable formattable = Values[0] as IFormattable;
+            return Compute(Values[0] as string ?? (formattable != null ? formattable.ToString(null, CultureInfo.InvariantCulture) : Values[0].ToString()));
         }
 
         internal abstract string Compute(string text);

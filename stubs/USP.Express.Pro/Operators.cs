@@ -364,6 +364,10 @@ namespace USP.Express.Pro.Operators
             {
                 return Compare(left, right, caseSensitive) == 0;
             }
+            if (left.GetType() != right.GetType() && IsDate(left) && IsDate(right))
+            {
+                return Compare(left, right, caseSensitive) == 0;
+            }
             return left.Equals(right);
         }
     }
