@@ -104,6 +104,12 @@ namespace USP.Express.Pro.Operators
             {
                 return true;
             }
+            if (types[0] == typeof(string) || types[1] == typeof(string))
+            {
+                // A string joins only another string, so the other operand is the bad one.
+                invalidArgument = types[0] == typeof(string) ? 1 : 0;
+                return false;
+            }
             return base.Validate(types, ref invalidArgument);
         }
 

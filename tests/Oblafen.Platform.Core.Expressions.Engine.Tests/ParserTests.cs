@@ -69,7 +69,7 @@ namespace Oblafen.Platform.Core.Expressions.Engine.Tests
 
         [Theory]
         [InlineData("1 + * 2", 4)]
-        [InlineData("1 + \"a\"", 4)]
+        [InlineData("\"a\" + 1", 6)]
         [InlineData("Sqrt(\"x\")", 5)]
         [InlineData("Power(2)", 0)]
         [InlineData("IF(1, 2, 3)", 3)]
