@@ -104,6 +104,12 @@ namespace USP.Express.Pro.Operators
             {
                 return true;
             }
+            if (types[0] == typeof(string) || types[1] == typeof(string))
+            {
+                // A string joins only another string, so the other operand is the bad one.
+                invalidArgument = types[0] == typeof(string) ? 1 : 0;
+                return false;
+            }
             return base.Validate(types, ref invalidArgument);
         }
 
@@ -361,6 +367,10 @@ namespace USP.Express.Pro.Operators
         internal static bool AreEqual(object left, object right, bool caseSensitive)
         {
             if ((TypeConverter.IsNumeric(left.GetType()) && TypeConverter.IsNumeric(right.GetType())) || (left is string && right is string))
+            {
+                return Compare(left, right, caseSensitive) == 0;
+            }
+            if (left.GetType() != right.GetType() && IsDate(left) && IsDate(right))
             {
                 return Compare(left, right, caseSensitive) == 0;
             }
