@@ -19,7 +19,7 @@ namespace Oblafen.Platform.Core.Expressions.Engine.Functions
 				
 				public override string Syntax {
 						get {
-                            return "Today([timezone]";
+                            return "Today([timezone])";
 						}
 				}
 				
