@@ -92,6 +92,7 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
                     config.AppSettings.Settings.Add("UserPwdHash", encryptedPassword);
                 }
                 config.AppSettings.Settings.Remove("UserPwd");    
+                config.Save(ConfigurationSaveMode.Modified);
             }
             else if (config.AppSettings.Settings["UserPwdHash"] != null) 
             {
@@ -100,9 +101,6 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
                 // is used as the login password.
                 userPassword = Crypto.DecryptString(encryptedPassword).Trim("\0".ToCharArray());
             }                      
-            // Saving with Modified writes only changed settings; it runs even when neither
-            // password key exists, in which case nothing changes.
-            config.Save(ConfigurationSaveMode.Modified);
             // Auto-login is set only when security is enabled and auto-login is not already on. If
             // neither password key exists, userPassword is still null here.
             if ( Oblafen.Platform.Core.Security.SecurityLibrary.SecurityManager.IsSecurityEnabled()
@@ -148,7 +146,7 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
         /// <summary>
         /// Brings the connection to Connected if possible; callers check _connectionStatus
         /// afterwards instead of a return value. It also runs HandlePlatformSecurity on every call,
-        /// so the config file is opened and saved each time.
+        /// so the config file is opened each time (and saved when a plain password is encrypted).
         /// </summary>
         public void ConnectToPlatform()
         {
@@ -437,9 +435,7 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
                 IList<EquipmentPropertyAttributes> propList = _equipmentSP.ReadPropertyAttributes(new DirectoryResource(equipmentNode.GetUrlAddress(), _localDirectory), new string[0]);
                 for (int i = 0; i < propList.Count; i++)
                 {
-                    // This uses the plain Name, while GetChildEquipmentDefinition uses
-                    // QualifiedName for the same list.
-                    result_def.AddProperty(propList[i].Name);
+                    result_def.AddProperty(propList[i].QualifiedName);
                 }                
             }
             catch (Exception)
@@ -757,7 +753,7 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
         /// <summary>
         /// Reference-counted subscribe. A repeated key only adds a reference. A property with a
         /// change event gets an active connection. Any other property is stored with HasConnection
-        /// false and no reference added, and it is read on demand. Returns false on any exception,
+        /// false, and it is read on demand. Returns false on any exception,
         /// including when the root node is null.
         /// </summary>
         public bool AddItem(string propertyLDAPAddress, string propertyName)
@@ -802,6 +798,7 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
                     PropertyValueChangeObject changeObject1 = new PropertyValueChangeObject(propertyLDAPAddress, propertyName);
                     changeObject1.HasConnection = false;
                     _changeObjects.Add(key, changeObject1);
+                    changeObject1.AddReference();
                 }
             }
             catch (Exception)
@@ -955,7 +952,7 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
                         if (changeObject.FirstTimeRead  || !changeObject.HasConnection)
                         {
                             DirectoryResource resource = new DirectoryResource(LDAPAddress);
-                            changeObject.UpdateValue(_equipmentSP.ReadEquipmentValue(resource, Name), DateTime.UtcNow, PlatformQuality.Good);
+                            changeObject.UpdateValue(_equipmentSP.ReadEquipmentValue(resource, Name).ObjectValue, DateTime.UtcNow, PlatformQuality.Good);
                             pValue = changeObject.CurrentValue;
                             goodQuality = true;
                             changeObject.FirstTimeRead = false;

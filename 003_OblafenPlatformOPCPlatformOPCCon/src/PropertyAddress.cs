@@ -149,9 +149,13 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
                 // it stays inside whichever part contains it.
                 if (address[i] == ':')
                 {
+                    if (i + 1 == address.Length)
+                    {
+                        throw new PropertyAddressException("Naming error: nothing follows the last delimiter");
+                    }
                     if (address[i + 1] == ':')
                     {
-                        i = i + 2;
+                        i = i + 1;
                     }
                     else
                     {
