@@ -50,7 +50,7 @@ namespace Oblafen.Platform.Core.OblafenSystem.Crypto
         private static Aes CreateAes()
         {
             Aes aes = Aes.Create();
-            using (Rfc2898DeriveBytes key = new Rfc2898DeriveBytes(KeyPhrase, KeySalt, 10000))
+            using (Rfc2898DeriveBytes key = new Rfc2898DeriveBytes(KeyPhrase, KeySalt, 1000))
             {
                 aes.Key = key.GetBytes(32);
             }
