@@ -1,5 +1,9 @@
 // Stand-in for the platform's security manager (Oblafen.Platform.Core.Security.SecurityLibrary), not the real platform code.
+using System;
 using System.Configuration;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
 
 namespace Oblafen.Platform.Core.Security.SecurityLibrary
 {
@@ -33,6 +37,33 @@ namespace Oblafen.Platform.Core.Security.SecurityLibrary
             AutoLoginUser = userName;
             AutoLoginPassword = password;
             AutoLoginDomain = domain;
+        }
+
+        /// <summary>A host of the service with an endpoint for the contract; the stand-in's secure endpoints are plain net.tcp ones.</summary>
+        public ServiceHost SetupSecureServiceHost(Type serviceType, ContractDescription contract, Uri[] baseUris, string endpointUrl)
+        {
+            var host = new ServiceHost(serviceType, baseUris);
+            host.Description.Endpoints.Add(GetServiceEndpoint(ref contract, endpointUrl));
+            return host;
+        }
+
+        public ServiceEndpoint GetServiceEndpoint(ref ContractDescription contract, string endpointUrl)
+        {
+            return new ServiceEndpoint(contract, GetLocalServiceBinding(), new EndpointAddress(endpointUrl));
+        }
+
+        /// <summary>The binding of endpoints reached from this machine only.</summary>
+        public Binding GetLocalServiceBinding()
+        {
+            return new NetTcpBinding(SecurityMode.None);
+        }
+
+        /// <summary>The address on this machine of an endpoint: its path under localhost, followed by "/local".</summary>
+        public EndpointAddress GetLocalEndpointAddress(string endpointUrl)
+        {
+            var local = new UriBuilder(endpointUrl) { Host = "localhost" };
+            local.Path = local.Path.TrimEnd('/') + "/local";
+            return new EndpointAddress(local.Uri);
         }
     }
 }
