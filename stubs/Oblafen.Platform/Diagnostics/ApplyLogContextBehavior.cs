@@ -4,10 +4,14 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
+using Oblafen.Platform.Core.Server.ServerTypes;
 
 namespace Oblafen.Platform.Core.Diagnostics.Log
 {
-    /// <summary>Sets the log context to a site's base URL while the service serves a call.</summary>
+    /// <summary>
+    /// Sets the log context to a site's base URL while the service serves a call; as the behavior of every site host,
+    /// it also gives the host's operations their known types (see <see cref="OperationKnownTypes"/>).
+    /// </summary>
     public class ApplyLogContextBehavior : IServiceBehavior
     {
         readonly string _context;
@@ -35,7 +39,11 @@ namespace Oblafen.Platform.Core.Diagnostics.Log
             }
         }
 
-        public void Validate(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase) { }
+        public void Validate(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase)
+        {
+            foreach (var endpoint in serviceDescription.Endpoints)
+                OperationKnownTypes.Apply(endpoint.Contract);
+        }
 
         class ContextInitializer : ICallContextInitializer
         {

@@ -17,6 +17,7 @@ namespace Oblafen.Platform.Core.Loader
                 return null;
             var factoryType = typeof(ChannelFactory<>).MakeGenericType(contract);
             var factory = (ChannelFactory)Activator.CreateInstance(factoryType, binding, new EndpointAddress(serviceAddress));
+            OperationKnownTypes.Apply(factory.Endpoint.Contract);
             return factoryType.GetMethod("CreateChannel", Type.EmptyTypes).Invoke(factory, null);
         }
     }

@@ -52,10 +52,13 @@ namespace Oblafen.Platform.Core.Security.SecurityLibrary
             return new ServiceEndpoint(contract, GetLocalServiceBinding(), new EndpointAddress(endpointUrl));
         }
 
-        /// <summary>The binding of endpoints reached from this machine only.</summary>
+        // One instance for all endpoints: Mono lets endpoints of a host share a port only when they share the binding.
+        readonly Binding _localBinding = new NetTcpBinding(SecurityMode.None);
+
+        /// <summary>The binding of endpoints reached from this machine.</summary>
         public Binding GetLocalServiceBinding()
         {
-            return new NetTcpBinding(SecurityMode.None);
+            return _localBinding;
         }
 
         /// <summary>The address on this machine of an endpoint: its path under localhost, followed by "/local".</summary>

@@ -23,13 +23,16 @@ namespace Oblafen.Platform.Core.Server.ServerTypes
     /// <summary>Gives the binding servers and clients share: plain net.tcp without transport security.</summary>
     public static class BindingFactory
     {
-        /// <summary>A net.tcp binding for a net.tcp address, else null.</summary>
+        // One instance for all endpoints: Mono lets endpoints of a host share a port only when they share the binding.
+        static readonly Binding _netTcp = new NetTcpBinding(SecurityMode.None);
+
+        /// <summary>The net.tcp binding for a net.tcp address, else null.</summary>
         public static Binding CreateBinding(ServerBindingInfo info)
         {
             Uri uri;
             if (info == null || !Uri.TryCreate(info.EndpointUrl, UriKind.Absolute, out uri) || uri.Scheme != Uri.UriSchemeNetTcp)
                 return null;
-            return new NetTcpBinding(SecurityMode.None);
+            return _netTcp;
         }
     }
 }
