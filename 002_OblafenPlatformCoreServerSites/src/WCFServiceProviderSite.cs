@@ -201,6 +201,7 @@ namespace Oblafen.Platform.Core.Server.Sites
                 Logger.logFatal(this,
                     Strings.GetString, "WCFServiceProviderSiteLoadException_2", path,
                     exception.Message);
+                Or(IsConfigInvalid);
                 AppResponse response = new AppResponse(false,
                     "load of " + path + " failed with exception " + exception.Message);
                 return response;
@@ -234,9 +235,7 @@ namespace Oblafen.Platform.Core.Server.Sites
         } // CreateServiceProviderXml
 
         /// <summary>
-        /// True when a configuration has been defined and has not been marked invalid. A
-        /// configuration that failed to read through CreateServiceProvider still counts as usable
-        /// here.
+        /// True when a configuration has been defined and has not been marked invalid.
         /// </summary>
         public bool InquireAsync()
         {
@@ -715,8 +714,9 @@ namespace Oblafen.Platform.Core.Server.Sites
         }
 
         /// <summary>
-        /// Reset clears IsConfigDefined as well as IsLoaded. After Unload, Load refuses the site
-        /// until CreateServiceProvider or CreateServiceProviderXml runs again.
+        /// Reset clears IsConfigDefined as well as IsLoaded, aborts the hosts and drops the proxy
+        /// info. After Unload, Load refuses the site until CreateServiceProvider or
+        /// CreateServiceProviderXml runs again.
         /// </summary>
         public void Unload()
         {
@@ -750,6 +750,15 @@ namespace Oblafen.Platform.Core.Server.Sites
         private void Reset()
         {
             _state = 0; ;
+            if (_serviceHost != null)
+                _serviceHost.Abort();
+            if (_internetServiceHost != null)
+                _internetServiceHost.Abort();
+            _serviceHost = null;
+            _internetServiceHost = null;
+            _proxyInfos = null;
+            _ldapNames = null;
+            _serviceClassType = null;
             return;
         }
 
@@ -1109,7 +1118,7 @@ namespace Oblafen.Platform.Core.Server.Sites
             WCFServiceInfo serviceInfo = _siteInfo.ServiceInfo;
             List<string> URLList = new List<string>();
             // The loop body runs exactly once, with attempt 0. The attempt value is passed to
-            // SetupHost, and open failures are fatal only when attempt is above 0.
+            // SetupHost, and an open failure is fatal.
             for (int attempt = 0; attempt < 1; attempt++)
             {
 
@@ -1369,12 +1378,9 @@ namespace Oblafen.Platform.Core.Server.Sites
 
                     Logger.logFatal(this,
                         Strings.GetString, "WCFServiceProviderSiteOpenHostFailed_1", ex.Message);
-                    if (attempt > 0)
-                    {
-                        AppResponse appServerResponse = localFatal(this,
-                            "service host open create failed " + ex.Message);
-                        return appServerResponse;
-                    }
+                    AppResponse appServerResponse = localFatal(this,
+                        "service host open create failed " + ex.Message);
+                    return appServerResponse;
                 }
                 break;
             } // for attempt
