@@ -26,7 +26,7 @@ namespace Oblafen.Platform.Core.Expressions.Engine
 
             foreach (Constant constant in _constantsList)
             {
-                if (constant.Name.ToLower().Equals(name.ToLower()))
+                if (constant.Name.ToLowerInvariant().Equals(name.ToLowerInvariant()))
                 {
                     isConstantName = true;
                     break;

@@ -181,7 +181,7 @@ namespace Oblafen.Platform.Core.Expressions.Engine
 				}
 				else
 				{
-					newLoc.Add(loc);
+					newLoc.Add(new ExpressionVariableLocation(loc.Id, loc.Position + offset, loc.Length, loc.SubIdIndexesWhereNameUsed));
 				}
 			}
 			this.VariableLocations = newLoc;

@@ -55,7 +55,8 @@ namespace Oblafen.Platform.Core.Expressions.Engine
         /// <summary>
         /// Same walk over a live object. Values are read along the way, but the last property is
         /// not read, so the caller can read it from ownerObject. For "a.b.c", ownerObject ends up
-        /// as the value of a.b.
+        /// as the value of a.b; the walk stops with ownerObject null when a value on the way is
+        /// null.
         /// </summary>
         private static PropertyInfo FindPropertyInfo(Object topLevelVariable, Collection<string> subIds, out Object ownerObject)
         {
@@ -64,7 +65,7 @@ namespace Oblafen.Platform.Core.Expressions.Engine
 
             // Starting at the FIRST object and property, iterate over all remaining properties describing the
             // given type, looking for the property values
-            for (int j = 1; j < subIds.Count; j++)
+            for (int j = 1; j < subIds.Count && ownerObject != null; j++)
             {
                 propInfo = ownerObject.GetType().GetProperty(subIds[j]);
                 if (propInfo == null)
@@ -149,7 +150,8 @@ namespace Oblafen.Platform.Core.Expressions.Engine
         }
 
         /// <summary>
-        /// The full dotted id is returned as the name, not only the top-level part.
+        /// Only the last sub-id is returned as the name, so "a.b" gives "b", the name that
+        /// GetVariableIds takes for it.
         /// </summary>
         public string GetVariableName(ExpressionVariableId id)
         {
@@ -157,7 +159,7 @@ namespace Oblafen.Platform.Core.Expressions.Engine
             // Therefore, the first 'SubId' will be the parsed name - which will
             // correspond to the VariableContext name.  The subsequent subIds
             // will be a series of property names of the previous sub-id.
-            string returnName = id.Value;
+            string returnName = id.TopLevelSubId;
             return returnName;
         }
 
@@ -201,8 +203,8 @@ namespace Oblafen.Platform.Core.Expressions.Engine
             VariableContext variable = GetVariableContext(variableName);
             object returnValue = variable.Value;
 
-            // When the top-level value is null, the whole path evaluates to null instead of
-            // walking the properties.
+            // When the top-level value, or a value on the path, is null, the whole path evaluates
+            // to null.
             if ((null != returnValue) && (subIds.Count > 1))
             {
 
@@ -214,7 +216,7 @@ namespace Oblafen.Platform.Core.Expressions.Engine
                 // The walk uses the runtime type of the value, while VariableExists and
                 // GetVariableType use the declared type.
                 PropertyInfo propInfo = FindPropertyInfo(variable.Value, subIds, out ownerObject);
-                returnValue = propInfo.GetValue(ownerObject, null);
+                returnValue = (ownerObject == null) ? null : propInfo.GetValue(ownerObject, null);
             }
             return returnValue;
         }

@@ -32,6 +32,7 @@ namespace Oblafen.Platform.Core.Expressions.Engine
 		protected ExpressionVariableEvaluationException(SerializationInfo info, StreamingContext context)
 			: base(info, context)
 		{
+			_expressionVariableId = (ExpressionVariableId)info.GetValue("ExpressionVariableId", typeof(ExpressionVariableId));
 		}
 
 		internal ExpressionVariableEvaluationException(ExpressionVariableId expressionVariableId)
@@ -61,7 +62,7 @@ namespace Oblafen.Platform.Core.Expressions.Engine
 
 		/// <summary>
 		/// Adds the id to the serialized data before calling the base. The protected
-		/// deserialization constructor does not read it back.
+		/// deserialization constructor reads it back.
 		/// </summary>
 		[SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]
 		public override void GetObjectData(SerializationInfo info, StreamingContext context)

@@ -18,7 +18,7 @@ namespace Oblafen.Platform.Core.Expressions.Engine
 		}
 
 		internal ExpressionVariableLocationCollection(ExpressionVariableLocationCollection copy)
-			: base(copy)
+			: base(new System.Collections.Generic.List<ExpressionVariableLocation>(copy))
 		{
 		}
 

@@ -145,18 +145,17 @@ namespace Oblafen.Platform.Core.Expressions.Engine
         /// </remarks>
         public int GetOriginalCharacterPosition(int normalizedCharacterPosition)
         {
-            // Only replacements that end strictly before the position shift it. A replacement
-            // ending exactly at the position is not counted, so positions inside or just after a
+            // Only replacements that end at or before the position shift it, so positions inside a
             // name stay inexact.
             int originalCharacterPosition = normalizedCharacterPosition;
 
             // Find all variable replacements BEFORE normalizedCharacterPosition.
             foreach (VariableReplacement variableReplacement in VariableReplacements)
             {
-                // If the new position + new name length (ie end of name in normalized string) < normalizedCharacterPosition then 
+                // If the new position + new name length (ie end of name in normalized string) <= normalizedCharacterPosition then 
                 // we know the replacement occurred before normalizedCharacterPosition, therefore we accumulate the whitespace in 
                 // adjust originalCharacterPosition
-                if (variableReplacement.NewPosition + variableReplacement.NewName.Length < normalizedCharacterPosition)
+                if (variableReplacement.NewPosition + variableReplacement.NewName.Length <= normalizedCharacterPosition)
                     originalCharacterPosition += variableReplacement.OldName.Length - variableReplacement.NewName.Length;
             }
 

@@ -44,7 +44,7 @@ namespace Oblafen.Platform.Core.Expressions.Engine
 
         /// <summary>
         /// Equality compares UTC moments, so 12:00 in a UTC+2 zone equals 10:00 in UTC. GetHashCode
-        /// is not overridden to match, so hash-based lookups may not group equal values.
+        /// hashes the same UTC moment, so hash-based lookups group equal values.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -54,6 +54,11 @@ namespace Oblafen.Platform.Core.Expressions.Engine
             }
             DateTime utcTime = this.UTCTime;
             return utcTime.Equals(((TimeZoneTime)obj).UTCTime);
+        }
+
+        public override int GetHashCode()
+        {
+            return this.UTCTime.GetHashCode();
         }
 
         public DateTime UTCTime

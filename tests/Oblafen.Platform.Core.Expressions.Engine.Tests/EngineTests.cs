@@ -189,6 +189,64 @@ namespace Oblafen.Platform.Core.Expressions.Engine.Tests
             Assert.Equal(expected, Run(formula, typeof(bool), Dates(Winter)));
         }
 
+        [Theory]
+        [InlineData("{b} / 2", typeof(decimal))]
+        [InlineData("Abs({i})", typeof(double))]
+        public void ReturnType_IsTheTypeOfTheValue(string formula, Type type)
+        {
+            ExpressionEvaluationContext context = new ExpressionEvaluationContext();
+            context.AddVariableContext("b", typeof(decimal), 0.2m);
+            context.AddVariableContext("i", typeof(int), -3);
+            ExpressionEngine engine = new ExpressionEngine(new ExpressionVariableProviderManager(context));
+            Expression expression = engine.Parse(formula).Expression;
+
+            Assert.Equal(type, expression.ReturnType);
+            Assert.IsType(type, engine.Evaluate(expression));
+        }
+
+        public class Pump
+        {
+            public Pump Inlet { get; set; }
+            public decimal Flow { get; set; }
+        }
+
+        [Fact]
+        public void EvaluationContext_NamesAndReadsPropertyPaths()
+        {
+            ExpressionEvaluationContext context = new ExpressionEvaluationContext();
+            context.AddVariableContext("p", typeof(Pump), new Pump { Flow = 2m });
+            ExpressionEngine engine = new ExpressionEngine(new ExpressionVariableProviderManager(context));
+
+            Assert.Equal("{p}.{Flow} * 2", engine.Unparse(engine.Parse("{p}.{Flow} * 2").Expression));
+            Assert.Equal("{p}.{Inlet}.{Flow}", ExpressionEngine.CreateParseReadyVariableName(new ExpressionVariableId("p.Inlet.Flow"), context));
+            Assert.Null(context.GetVariableValue(new ExpressionVariableId("p.Inlet.Flow")));
+        }
+
+        [Fact]
+        public void Definition_CloneKeepsItsOwnListAndARenameShiftsLaterLocations()
+        {
+            ExpressionEvaluationContext context = new ExpressionEvaluationContext();
+            context.AddVariableContext("a", typeof(decimal), 1m);
+            context.AddVariableContext("bb", typeof(decimal), 2m);
+            ExpressionDefinition definition = new ExpressionEngine(new ExpressionVariableProviderManager(context)).Parse("{a} + {bb} + {a}").Expression.ExpressionDefinition;
+
+            ((ExpressionDefinition)definition.Clone()).VariableLocations.RemoveAt(0);
+            Assert.Equal(3, definition.VariableLocations.Count);
+
+            definition.ReplaceVariableId("a", "abc");
+            Assert.Equal("abc + bb + abc", definition.NormalizedExpressionString);
+            Assert.Equal(new[] { 0, 6, 11 }, definition.VariableLocations.Select(l => l.Position));
+        }
+
+        [Fact]
+        public void TimeZoneTime_EqualMomentsHashAlike()
+        {
+            TimeZoneInfo plusTwo = TimeZoneInfo.CreateCustomTimeZone("Plus Two", TimeSpan.FromHours(2), "Plus Two", "Plus Two");
+            TimeZoneTime utc = new TimeZoneTime(Winter, TimeZoneInfo.Utc);
+
+            Assert.Single(new HashSet<TimeZoneTime> { utc, utc.ConvertTimeZone(plusTwo) });
+        }
+
         [Fact]
         public void Operators_DatePlusDurationKeepsTheZone()
         {

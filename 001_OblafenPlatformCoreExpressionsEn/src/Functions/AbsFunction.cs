@@ -45,7 +45,6 @@ namespace Oblafen.Platform.Core.Expressions.Engine.Functions
                 return Math.Abs(Convert.ToDecimal(Values[0], System.Globalization.CultureInfo.InvariantCulture));
             }
 
-            // Integers come back as double here even though GetReturnType reports the input type.
             return Math.Abs(Convert.ToDouble(Values[0], System.Globalization.CultureInfo.InvariantCulture));
         }
 
@@ -78,9 +77,8 @@ namespace Oblafen.Platform.Core.Expressions.Engine.Functions
         /// </returns>
         public override Type GetReturnType(Type[] Types)
         {
-            // The result type is reported as the argument's type, for example int for Abs(-3),
-            // while Evaluate returns a double for it.
-            return Types[0];
+            // Decimal for a decimal argument, else double, as Evaluate returns.
+            return (Types[0] == typeof(decimal)) ? typeof(decimal) : typeof(double);
         }
 
         #endregion

@@ -27,9 +27,9 @@ namespace Oblafen.Platform.Core.Expressions.Engine.Operators
 
         public override Type GetReturnType(Type[] types)
         {
-            // The declared type is decimal only when both operand types are decimal, even though
-            // Evaluate may already return decimal for a mixed pair.
-            return (types[0] == typeof(Decimal) && types[1] == typeof(Decimal)) ? typeof(Decimal) : typeof(Double);
+            // The declared type is decimal for the same pairs that Evaluate divides in decimal.
+            return ((types[0] == typeof(Decimal) && TypeConverter.CanConvert(types[1], typeof(Decimal))) ||
+                    (types[1] == typeof(Decimal) && TypeConverter.CanConvert(types[0], typeof(Decimal)))) ? typeof(Decimal) : typeof(Double);
         }
 
         public override bool Validate(Type[] types, ref int invalidArgument)
