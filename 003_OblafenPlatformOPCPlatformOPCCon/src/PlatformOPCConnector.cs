@@ -113,8 +113,8 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
         /// <summary>
         /// Background loop run on _serverStatusThread. Every 30 seconds it marks values
         /// disconnected when the application server is not running, and it reconnects once the
-        /// server is back. Any exception, including the abort from Disconnect, ends the loop
-        /// silently.
+        /// server is back. An exception in one poll step is dropped and the next poll runs; only
+        /// the abort from Disconnect ends the loop.
         /// </summary>
         public void CheckServerStatus()
         {
@@ -123,18 +123,24 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
                 while (true)
                 {
                     Thread.Sleep(30000); //Check server status every 30 seconds
-                    AppServerState serverState = _userStartup.GetAppServerState();
-                    // ConnectToPlatform returns at once while _serverStable is false, so
-                    // caller-driven reconnects are held off until this poll sees the server
-                    // running again.
-                    _serverStable = serverState.State == ServerState.AppServerRunning;
-                    if(serverState.State != ServerState.AppServerRunning)
+                    try
                     {
-                        SetDisconnectedState();
+                        AppServerState serverState = _userStartup.GetAppServerState();
+                        // ConnectToPlatform returns at once while _serverStable is false, so
+                        // caller-driven reconnects are held off until this poll sees the server
+                        // running again.
+                        _serverStable = serverState.State == ServerState.AppServerRunning;
+                        if(serverState.State != ServerState.AppServerRunning)
+                        {
+                            SetDisconnectedState();
+                        }
+                        else if (_connectionStatus != ConnectionStatus.Connected)
+                        {
+                            ConnectToPlatform();
+                        }
                     }
-                    else if (_connectionStatus != ConnectionStatus.Connected)
+                    catch (Exception)
                     {
-                        ConnectToPlatform();
                     }
                 }
             }
@@ -170,9 +176,12 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
                         _userStartup.Connect();
                         // After a reconnect, every subscribed item is marked for a fresh direct
                         // read, because the cached value may have gone stale while disconnected.
-                        foreach (KeyValuePair<string, PropertyValueChangeObject> changeObjectPair in _changeObjects)
+                        lock (_connectionsLock)
                         {
-                            changeObjectPair.Value.FirstTimeRead = true;
+                            foreach (KeyValuePair<string, PropertyValueChangeObject> changeObjectPair in _changeObjects)
+                            {
+                                changeObjectPair.Value.FirstTimeRead = true;
+                            }
                         }
                     }
                     Response tcStatus = _userStartup.GetStatus();
@@ -230,24 +239,27 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
                         // SetDisconnectedState guarantees after a shutdown. Items that have no
                         // change event (HasConnection false) get no connection and are read
                         // directly instead.
-                        if (_connections.Count == 0)
+                        lock (_connectionsLock)
                         {
-                            foreach (KeyValuePair<string, PropertyValueChangeObject> changeObjectPair in _changeObjects)
+                            if (_connections.Count == 0)
                             {
-                                if (changeObjectPair.Value.HasConnection)
+                                foreach (KeyValuePair<string, PropertyValueChangeObject> changeObjectPair in _changeObjects)
                                 {
-                                    EventAddress dataChangeAddress = new EventAddress(changeObjectPair.Value.Address);
-                                    DataItemEventConnectionEndpoint dataChangeConnectionEndpoint = new DataItemEventConnectionEndpoint(_serviceDirectory, dataChangeAddress);
-                                    dataChangeConnectionEndpoint.SetOpId(changeObjectPair.Value.Name);
+                                    if (changeObjectPair.Value.HasConnection)
+                                    {
+                                        EventAddress dataChangeAddress = new EventAddress(changeObjectPair.Value.Address);
+                                        DataItemEventConnectionEndpoint dataChangeConnectionEndpoint = new DataItemEventConnectionEndpoint(_serviceDirectory, dataChangeAddress);
+                                        dataChangeConnectionEndpoint.SetOpId(changeObjectPair.Value.Name);
 
-                                    PropertyValueChangeObject changeObject = changeObjectPair.Value;
-                                    LocalMethod method = new LocalMethod(
-                                        _serviceProvider,
-                                        changeObject,
-                                        Reflect.Method<MobileMessage>(changeObject.PropertyChange_EventOccurred));
-                                    Connection connection = new Connection(_serviceProvider, dataChangeConnectionEndpoint, method);
-                                    connection.Activate();
-                                    _connections.Add(changeObjectPair.Key, connection);
+                                        PropertyValueChangeObject changeObject = changeObjectPair.Value;
+                                        LocalMethod method = new LocalMethod(
+                                            _serviceProvider,
+                                            changeObject,
+                                            Reflect.Method<MobileMessage>(changeObject.PropertyChange_EventOccurred));
+                                        Connection connection = new Connection(_serviceProvider, dataChangeConnectionEndpoint, method);
+                                        connection.Activate();
+                                        _connections.Add(changeObjectPair.Key, connection);
+                                    }
                                 }
                             }
                         }
@@ -292,16 +304,19 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
         /// </summary>
         private void SetDisconnectedState()
         {
-            foreach (KeyValuePair<string, PropertyValueChangeObject> changeObjectPair in _changeObjects)
+            lock (_connectionsLock)
             {
-                PropertyValueChangeObject changeObject = changeObjectPair.Value;
-                // Each change object is locked the same way ReadValue locks it, so a reader never
-                // sees a half-updated value.
-                lock (changeObject)
+                foreach (KeyValuePair<string, PropertyValueChangeObject> changeObjectPair in _changeObjects)
                 {
-                    ProcessValue value = changeObject.CurrentValue;
-                    value.Quality = PlatformQuality.PlatformDisConnected;
-                    changeObject.UpdateValue(value);
+                    PropertyValueChangeObject changeObject = changeObjectPair.Value;
+                    // Each change object is locked the same way ReadValue locks it, so a reader never
+                    // sees a half-updated value.
+                    lock (changeObject)
+                    {
+                        ProcessValue value = changeObject.CurrentValue;
+                        value.Quality = PlatformQuality.PlatformDisConnected;
+                        changeObject.UpdateValue(value);
+                    }
                 }
             }
             lock (_connectionsLock)
@@ -558,8 +573,7 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
 
         /// <summary>
         /// Walks the equipment path by exact, case-sensitive display-name match. A missing segment
-        /// leaves the walk at the last node it matched rather than failing, so the value read
-        /// decides the result.
+        /// ends the walk and fails the check.
         /// </summary>
         public bool ValidateProperty(string Name)
         {
@@ -572,10 +586,12 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
                 }
                 PropertyAddress prop = new PropertyAddress(Name);
                 INode node = _equipmentNode;
-                for (int i = 0; i < prop.EquipmentInstanceElements.Length; i++)
+                for (int i = 0; node != null && i < prop.EquipmentInstanceElements.Length; i++)
                 {
                     string propName = prop.EquipmentInstanceElements[i];
-                    foreach (INode n in node.Nodes())
+                    INode parent = node;
+                    node = null;
+                    foreach (INode n in parent.Nodes())
                     {
                         String tempName = n.DisplayName();
                         int r = tempName.CompareTo(propName);
@@ -586,8 +602,7 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
                         }                        
                     }
                 }
-                // node starts at _equipmentNode and is only ever replaced by a non-null child, so
-                // it is null here only if the root was never found.
+                // node is null here when the root was never found or a segment did not match.
                 if (node == null)
                 {
                     return false;
@@ -623,10 +638,12 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
 
                 PropertyAddress prop = new PropertyAddress(Name);
                 INode node = _equipmentNode;
-                for (int i = 0; i < prop.EquipmentInstanceElements.Length; i++)
+                for (int i = 0; node != null && i < prop.EquipmentInstanceElements.Length; i++)
                 {
                     string propName = prop.EquipmentInstanceElements[i];
-                    foreach (INode n in node.Nodes())
+                    INode parent = node;
+                    node = null;
+                    foreach (INode n in parent.Nodes())
                     {
                         String tempName = n.DisplayName();
                         int r = tempName.CompareTo(propName);
@@ -688,7 +705,7 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
                         }
                         else if (s_type == "System.Int64")
                         {
-                            propDef.Type = SysInterfaceType.String;
+                            propDef.Type = SysInterfaceType.Int64;
                         }
                         else if (s_type == "System.Byte")
                         {
@@ -760,45 +777,48 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
         {
             try
             {
-                PropertyValueChangeObject changeObject = null;
-                string key = GetChangeObjectKey(propertyLDAPAddress, propertyName);
-                if (_changeObjects.TryGetValue(key, out changeObject))
+                lock (_connectionsLock)
                 {
-                    changeObject.AddReference();
-                    return true;
-                }
-                INode equipmentPropertyNode = _equipmentNode.LookupNode(propertyLDAPAddress);
-                if (equipmentPropertyNode.HasClassification(new string[] { "Events:HasDataItemChangeEvent" }))
-                {
-                    EventAddress dataChangeAddress = new EventAddress(propertyLDAPAddress);
-                    DataItemEventConnectionEndpoint dataChangeConnectionEndpoint = new DataItemEventConnectionEndpoint(_serviceDirectory, dataChangeAddress);
-                    dataChangeConnectionEndpoint.SetOpId(propertyName);
-
-                    PropertyValueChangeObject changeObject1 = new PropertyValueChangeObject(propertyLDAPAddress, propertyName);
-                    LocalMethod method = new LocalMethod(
-                        _serviceProvider,
-                        changeObject1,
-                        Reflect.Method<MobileMessage>(changeObject1.PropertyChange_EventOccurred));
-                    Connection connection = new Connection(_serviceProvider, dataChangeConnectionEndpoint, method);
-                    connection.Activate();
-                    // A leftover connection under the same key is deactivated before it is
-                    // replaced, so Add below cannot throw on a duplicate key.
-                    Connection oldConnection = null;
-                    if(_connections.TryGetValue(key, out oldConnection))
+                    PropertyValueChangeObject changeObject = null;
+                    string key = GetChangeObjectKey(propertyLDAPAddress, propertyName);
+                    if (_changeObjects.TryGetValue(key, out changeObject))
                     {
-                        oldConnection.Deactivate();
-                        _connections.Remove(key);
+                        changeObject.AddReference();
+                        return true;
                     }
-                    _connections.Add(key, connection);
-                    _changeObjects.Add(key, changeObject1);
-                    changeObject1.AddReference();
-                }
-                else
-                {
-                    PropertyValueChangeObject changeObject1 = new PropertyValueChangeObject(propertyLDAPAddress, propertyName);
-                    changeObject1.HasConnection = false;
-                    _changeObjects.Add(key, changeObject1);
-                    changeObject1.AddReference();
+                    INode equipmentPropertyNode = _equipmentNode.LookupNode(propertyLDAPAddress);
+                    if (equipmentPropertyNode.HasClassification(new string[] { "Events:HasDataItemChangeEvent" }))
+                    {
+                        EventAddress dataChangeAddress = new EventAddress(propertyLDAPAddress);
+                        DataItemEventConnectionEndpoint dataChangeConnectionEndpoint = new DataItemEventConnectionEndpoint(_serviceDirectory, dataChangeAddress);
+                        dataChangeConnectionEndpoint.SetOpId(propertyName);
+
+                        PropertyValueChangeObject changeObject1 = new PropertyValueChangeObject(propertyLDAPAddress, propertyName);
+                        LocalMethod method = new LocalMethod(
+                            _serviceProvider,
+                            changeObject1,
+                            Reflect.Method<MobileMessage>(changeObject1.PropertyChange_EventOccurred));
+                        Connection connection = new Connection(_serviceProvider, dataChangeConnectionEndpoint, method);
+                        connection.Activate();
+                        // A leftover connection under the same key is deactivated before it is
+                        // replaced, so Add below cannot throw on a duplicate key.
+                        Connection oldConnection = null;
+                        if(_connections.TryGetValue(key, out oldConnection))
+                        {
+                            oldConnection.Deactivate();
+                            _connections.Remove(key);
+                        }
+                        _connections.Add(key, connection);
+                        _changeObjects.Add(key, changeObject1);
+                        changeObject1.AddReference();
+                    }
+                    else
+                    {
+                        PropertyValueChangeObject changeObject1 = new PropertyValueChangeObject(propertyLDAPAddress, propertyName);
+                        changeObject1.HasConnection = false;
+                        _changeObjects.Add(key, changeObject1);
+                        changeObject1.AddReference();
+                    }
                 }
             }
             catch (Exception)
@@ -816,29 +836,32 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
         {
             if (propertyLDAPAddress.Length > 0)
             {
-                PropertyValueChangeObject changeObject = null;
-                string key = GetChangeObjectKey(propertyLDAPAddress, propertyName);
-                if (_changeObjects.TryGetValue(key, out changeObject))
+                lock (_connectionsLock)
                 {
-                    if (changeObject.Release() == 0)
+                    PropertyValueChangeObject changeObject = null;
+                    string key = GetChangeObjectKey(propertyLDAPAddress, propertyName);
+                    if (_changeObjects.TryGetValue(key, out changeObject))
                     {
-                        try
+                        if (changeObject.Release() == 0)
                         {
-                            if(changeObject.HasConnection)
+                            try
                             {
-                                _connections[key].Deactivate();
+                                if(changeObject.HasConnection)
+                                {
+                                    _connections[key].Deactivate();
+                                }
                             }
-                        }
-                        catch
-                        {
-                        }
-                        finally
-                        {
-                            if (changeObject.HasConnection)
+                            catch
                             {
-                                _connections.Remove(key);
                             }
-                            _changeObjects.Remove(key);
+                            finally
+                            {
+                                if (changeObject.HasConnection)
+                                {
+                                    _connections.Remove(key);
+                                }
+                                _changeObjects.Remove(key);
+                            }
                         }
                     }
                 }

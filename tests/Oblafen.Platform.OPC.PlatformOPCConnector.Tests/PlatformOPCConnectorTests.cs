@@ -107,6 +107,9 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector.Tests
             Assert.True(_connector.ValidateProperty(Mixer + "Process.Temperature"));
             Assert.False(_connector.ValidateProperty(Mixer + "Process.Missing"));
             Assert.Null(_connector.GetPropertyDefinition(Mixer + "Process.Missing"));
+            // A misspelled equipment segment is not read from the last equipment that matched.
+            Assert.False(_connector.ValidateProperty("Area1.Mixr1:State"));
+            Assert.Null(_connector.GetPropertyDefinition("Area1.Mixr1:State"));
 
             PropertyDefinition batches = _connector.GetPropertyDefinition(Mixer + "Batches:1");
             Assert.Equal("Batches", batches.Name);
@@ -121,7 +124,7 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector.Tests
         [InlineData("Process.Level", SysInterfaceType.Float)]
         [InlineData("Running", SysInterfaceType.Bool)]
         [InlineData("Started", SysInterfaceType.DateTime)]
-        [InlineData("Counter", SysInterfaceType.String)]
+        [InlineData("Counter", SysInterfaceType.Int64)]
         public void GetPropertyDefinition_MapsTheDataType(string property, SysInterfaceType type)
         {
             PropertyDefinition definition = _connector.GetPropertyDefinition(Mixer + property);
