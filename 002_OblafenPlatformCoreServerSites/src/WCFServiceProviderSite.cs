@@ -1374,6 +1374,8 @@ namespace Oblafen.Platform.Core.Server.Sites
                 }
                 catch (Exception ex)
                 {
+                    if (host != null)
+                        host.Abort();
                     _serviceHost = null;
 
                     Logger.logFatal(this,

@@ -131,8 +131,8 @@ namespace Oblafen.Platform.Core.Server.Sites
         #endregion
 
         /// <summary>
-        /// Adds one contract endpoint to the site's shared host; returns null and closes the host
-        /// if no binding is found or adding fails.
+        /// Adds one contract endpoint to the site's shared host; returns null, and closes and
+        /// clears the host, if no binding is found or adding fails.
         /// </summary>
         internal static ServiceHost SetupServiceHost(WCFServiceProviderSite site, Type serviceClassType, ContractDescription serviceContractDescription, Uri[] baseUris, 
             string serviceEndpointUrl, string protocol, int attempt)
@@ -149,6 +149,7 @@ namespace Oblafen.Platform.Core.Server.Sites
             {
                 Logger.logFatal(site, Strings.GetString, "WCFServiceProviderSiteCannotGetBinding_1", protocol);
                 host.Close();
+                site.Host = null;
                 host = null;
                 return host;
             }
@@ -163,6 +164,7 @@ namespace Oblafen.Platform.Core.Server.Sites
                 Logger.logFatal(site, Strings.GetString, "WCFServiceProviderSiteCannotAddEndpoint_2", 
                     serviceContractDescription.ContractType.Name, e.Message);
                 host.Close();
+                site.Host = null;
                 host = null;
                 return host;
             }

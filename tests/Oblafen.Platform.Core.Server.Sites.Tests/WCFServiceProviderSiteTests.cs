@@ -167,6 +167,31 @@ namespace Oblafen.Platform.Core.Server.Sites.Tests
         }
 
         [Fact]
+        public void ALoadThatFailsOnTheInternetHostReleasesTheNetTcpPort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            SecurityManager.Enabled = true;
+            BindingHelper.InternetPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            try
+            {
+                var site = ReadSite(SiteXml(sampleOptions: "<EnableOnInternet>true</EnableOnInternet>"));
+                var port = SampleService.FreePort();
+                Assert.False(site.Load("net.tcp", "localhost", port, "vm", "AppServer").GetStatus());
+
+                var again = new TcpListener(IPAddress.Loopback, port);
+                again.Start();
+                again.Stop();
+            }
+            finally
+            {
+                SecurityManager.Enabled = false;
+                BindingHelper.InternetPort = 0;
+                listener.Stop();
+            }
+        }
+
+        [Fact]
         public void TheLifecycleReachesTheServiceInOrder()
         {
             SampleService.Calls.Clear();
