@@ -318,9 +318,6 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
                         changeObject.UpdateValue(value);
                     }
                 }
-            }
-            lock (_connectionsLock)
-            {
                 foreach (KeyValuePair<string, Connection> connectionPair in _connections)
                 {
                     connectionPair.Value.Deactivate();
