@@ -790,11 +790,11 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
                         DataItemEventConnectionEndpoint dataChangeConnectionEndpoint = new DataItemEventConnectionEndpoint(_serviceDirectory, dataChangeAddress);
                         dataChangeConnectionEndpoint.SetOpId(propertyName);
 
-                        PropertyValueChangeObject changeObject1 = new PropertyValueChangeObject(propertyLDAPAddress, propertyName);
+                        PropertyValueChangeObject newChangeObject = new PropertyValueChangeObject(propertyLDAPAddress, propertyName);
                         LocalMethod method = new LocalMethod(
                             _serviceProvider,
-                            changeObject1,
-                            Reflect.Method<MobileMessage>(changeObject1.PropertyChange_EventOccurred));
+                            newChangeObject,
+                            Reflect.Method<MobileMessage>(newChangeObject.PropertyChange_EventOccurred));
                         Connection connection = new Connection(_serviceProvider, dataChangeConnectionEndpoint, method);
                         connection.Activate();
                         // A leftover connection under the same key is deactivated before it is
@@ -806,15 +806,15 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
                             _connections.Remove(key);
                         }
                         _connections.Add(key, connection);
-                        _changeObjects.Add(key, changeObject1);
-                        changeObject1.AddReference();
+                        _changeObjects.Add(key, newChangeObject);
+                        newChangeObject.AddReference();
                     }
                     else
                     {
-                        PropertyValueChangeObject changeObject1 = new PropertyValueChangeObject(propertyLDAPAddress, propertyName);
-                        changeObject1.HasConnection = false;
-                        _changeObjects.Add(key, changeObject1);
-                        changeObject1.AddReference();
+                        PropertyValueChangeObject newChangeObject = new PropertyValueChangeObject(propertyLDAPAddress, propertyName);
+                        newChangeObject.HasConnection = false;
+                        _changeObjects.Add(key, newChangeObject);
+                        newChangeObject.AddReference();
                     }
                 }
             }
