@@ -895,8 +895,7 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
                 {
                     throw new PlatformOPCConnectorException("Not implemented");
                 }
-                string queryString = PropertyLDAPAddress;
-                ReadRequest arrayPropReadRequest = new ReadRequest(queryString, new string[] { "Value" });
+                ReadRequest arrayPropReadRequest = new ReadRequest(PropertyLDAPAddress, new string[] { "Value" });
                 arrayPropReadRequest.Filters = new Parameter[] { new Parameter("OpId", new CrudItem(0, propertyName)) };
 
                 ReadResult arrayResult = _equipmentDataAccess.ReadData(arrayPropReadRequest);

@@ -89,8 +89,7 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
         {
             // ProcessValue takes quality before timestamp, the reverse of this method's parameter
             // order.
-            ProcessValue pv = new ProcessValue(newValue, quality, timestamp);
-            UpdateValue(pv);
+            UpdateValue(new ProcessValue(newValue, quality, timestamp));
         }
 
         /// <returns></returns>
