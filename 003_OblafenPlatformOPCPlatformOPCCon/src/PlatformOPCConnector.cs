@@ -585,14 +585,13 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
                 INode node = _equipmentNode;
                 for (int i = 0; node != null && i < prop.EquipmentInstanceElements.Length; i++)
                 {
-                    string propName = prop.EquipmentInstanceElements[i];
+                    string elementName = prop.EquipmentInstanceElements[i];
                     INode parent = node;
                     node = null;
                     foreach (INode n in parent.Nodes())
                     {
-                        String tempName = n.DisplayName();
-                        int r = tempName.CompareTo(propName);
-                        if (r == 0)
+                        String displayName = n.DisplayName();
+                        if (displayName.CompareTo(elementName) == 0)
                         {
                             node = n; 
                             break;
@@ -637,14 +636,13 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
                 INode node = _equipmentNode;
                 for (int i = 0; node != null && i < prop.EquipmentInstanceElements.Length; i++)
                 {
-                    string propName = prop.EquipmentInstanceElements[i];
+                    string elementName = prop.EquipmentInstanceElements[i];
                     INode parent = node;
                     node = null;
                     foreach (INode n in parent.Nodes())
                     {
-                        String tempName = n.DisplayName();
-                        int r = tempName.CompareTo(propName);
-                        if (r == 0)
+                        String displayName = n.DisplayName();
+                        if (displayName.CompareTo(elementName) == 0)
                         {
                             node = n;
                             break;
