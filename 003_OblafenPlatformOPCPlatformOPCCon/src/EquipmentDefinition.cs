@@ -168,10 +168,10 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
         {
             for (int i = 0; i < _childEquipmentDefinition.Count; i++)
             {
-                EquipmentDefinition temp = (EquipmentDefinition)_childEquipmentDefinition.GetByIndex(i);
-                if (temp.Name == childName)
+                EquipmentDefinition child = (EquipmentDefinition)_childEquipmentDefinition.GetByIndex(i);
+                if (child.Name == childName)
                 {
-                    return temp;
+                    return child;
                 }
             }
             return null;
