@@ -21,22 +21,22 @@ namespace Oblafen.Platform.Core.Server.Sites
 
         internal static void logInfo(GetStringDelegate formatSource, string name)
         {
-            var l = getLogger();
-            if (l == null)
+            var log = getLogger();
+            if (log == null)
             {
                 return;
             }
-            l.Info(formatSource, name);
+            log.Info(formatSource, name);
         }
 
         internal static void logInfo(GetStringDelegate formatSource, string name, params object[] args)
         {
-            var l = getLogger();
-            if (l == null)
+            var log = getLogger();
+            if (log == null)
             {
                 return;
             }
-            l.Info(formatSource, name, args);
+            log.Info(formatSource, name, args);
         }
 
         /// <summary>
@@ -45,12 +45,12 @@ namespace Oblafen.Platform.Core.Server.Sites
         /// </summary>
         internal static void logFatal(WCFServiceProviderSite site, GetStringDelegate formatSource, string name)
         {
-            var l = getLogger();
-            if (l == null)
+            var log = getLogger();
+            if (log == null)
             {
                 return;
             }
-            l.Fatal(formatSource, name);
+            log.Fatal(formatSource, name);
             // The stored response carries only the resource name, not the formatted arguments.
             if (site.FatalResponse == null)
             {
@@ -60,12 +60,12 @@ namespace Oblafen.Platform.Core.Server.Sites
 
         internal static void logFatal(WCFServiceProviderSite site, GetStringDelegate formatSource, string name, params object[] args)
         {
-            var l = getLogger();
-            if (l == null)
+            var log = getLogger();
+            if (log == null)
             {
                 return;
             }
-            l.Fatal(formatSource, name, args);
+            log.Fatal(formatSource, name, args);
             if (site.FatalResponse == null)
             {
                 site.FatalResponse = new AppResponse(false, "WCFServiceProviderSite: " + name);

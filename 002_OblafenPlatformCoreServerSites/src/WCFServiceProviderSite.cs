@@ -998,13 +998,13 @@ namespace Oblafen.Platform.Core.Server.Sites
             return serviceInfo.ServiceClassName;
         } // getServiceProviderClassName
 
-        internal String getServiceProviderClassLapName()
+        internal String getServiceProviderClassLdapName()
         {
             if (_siteInfo == null)
                 return "";
             WCFServiceInfo serviceInfo = _siteInfo.ServiceInfo;
             return serviceInfo.LdapName;
-        } // getServiceProviderClassLapName
+        } // getServiceProviderClassLdapName
 
         internal AssemblyDescription getServiceAssembly(string serviceAssemblyName)
         {
@@ -1124,7 +1124,7 @@ namespace Oblafen.Platform.Core.Server.Sites
 
                 ServiceHost host = null;
                 // a sit always provides access to the control contract        
-                ContractDescription metaDataexchangeDescription = ContractDescription.GetContract(typeof(Oblafen.Platform.Core.Server.Interfaces.IServiceControl));
+                ContractDescription serviceControlDescription = ContractDescription.GetContract(typeof(Oblafen.Platform.Core.Server.Interfaces.IServiceControl));
 
                 foreach (WCFServiceInterfaceInfo serviceInterfaceInfo in serviceInfo.InterfaceInfos)
                 {
@@ -1183,7 +1183,7 @@ namespace Oblafen.Platform.Core.Server.Sites
                         AppResponse appServerResponse = localFatal(this, "no service class name");
                         return appServerResponse;
                     }
-                    string serviceLdapName = getServiceProviderClassLapName();
+                    string serviceLdapName = getServiceProviderClassLdapName();
                     // Names longer than 64 characters are accepted only when a separate LdapName
                     // of at most 64 characters is configured.
                     if ( (serviceClassName.Length > 64 ) && (String.IsNullOrEmpty(serviceLdapName))  )
@@ -1270,7 +1270,7 @@ namespace Oblafen.Platform.Core.Server.Sites
                     ContractDescription contractDescription;
                     if (contractType.Equals(typeof(IServiceControl)))
                     {
-                        contractDescription = metaDataexchangeDescription;
+                        contractDescription = serviceControlDescription;
                     }
                     else
                         contractDescription = ContractDescription.GetContract(contractType);
