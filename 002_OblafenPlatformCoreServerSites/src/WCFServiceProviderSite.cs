@@ -14,7 +14,6 @@ using Oblafen.Platform.Core.Server.ServerStrings;
 using Oblafen.Platform.Core.Server.ServerTypes;
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.IO;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
@@ -202,9 +201,8 @@ namespace Oblafen.Platform.Core.Server.Sites
                     Strings.GetString, "WCFServiceProviderSiteLoadException_2", path,
                     exception.Message);
                 Or(IsConfigInvalid);
-                AppResponse response = new AppResponse(false,
+                return new AppResponse(false,
                     "load of " + path + " failed with exception " + exception.Message);
-                return response;
             }
         } // readConfiguration
 
@@ -505,8 +503,7 @@ namespace Oblafen.Platform.Core.Server.Sites
 
                 Logger.logFatal(this,
                     Strings.GetString, "WCFServiceProviderSiteBuildModelSiteIsNull_1", id);
-                AppResponse response = new AppResponse(false, "Failed: cannot build the model since the site is not loaded");
-                return response;
+                return new AppResponse(false, "Failed: cannot build the model since the site is not loaded");
             }
             if (Is(_state, IsBuilt))
             {
@@ -558,16 +555,14 @@ namespace Oblafen.Platform.Core.Server.Sites
 
                 Logger.logFatal(this,
                     Strings.GetString, "WCFServiceProviderSiteStartSiteIsNotLoaded_1", id);
-                AppResponse response = new AppResponse(false, "Failed: cannot start since the site is not loaded");
-                return response;
+                return new AppResponse(false, "Failed: cannot start since the site is not loaded");
             }
             if (!Is(_state, IsBuilt))
             {
 
                 Logger.logFatal(this,
                     Strings.GetString, "WCFServiceProviderSiteStartSiteIsNotBuilt_1", id);
-                AppResponse response = new AppResponse(false, "Failed: cannot start since the site is not built");
-                return response;
+                return new AppResponse(false, "Failed: cannot start since the site is not built");
             }
             if (Is(_state, IsStarted))
             {
@@ -647,8 +642,7 @@ namespace Oblafen.Platform.Core.Server.Sites
             Or(IsStopped);
             if (_serviceHost != null)
             {
-                ReadOnlyCollection<Uri> a = _serviceHost.BaseAddresses;
-                foreach (var item in a)
+                foreach (var item in _serviceHost.BaseAddresses)
                 {
 
                     Logger.logInfo(Strings.GetString, "WCFServiceProviderSiteCloseUri_1", item.ToString());
@@ -658,8 +652,7 @@ namespace Oblafen.Platform.Core.Server.Sites
             }
             if (_internetServiceHost != null)
             {
-                ReadOnlyCollection<Uri> a = _internetServiceHost.BaseAddresses;
-                foreach (var item in a)
+                foreach (var item in _internetServiceHost.BaseAddresses)
                 {
 
                     Logger.logInfo(Strings.GetString, "WCFServiceProviderSiteCloseUri_1", item.ToString());
@@ -749,7 +742,7 @@ namespace Oblafen.Platform.Core.Server.Sites
          **/
         private void Reset()
         {
-            _state = 0; ;
+            _state = 0;
             if (_serviceHost != null)
                 _serviceHost.Abort();
             if (_internetServiceHost != null)
@@ -907,9 +900,7 @@ namespace Oblafen.Platform.Core.Server.Sites
             if (!response.GetStatus())
                 return response;
 
-            response = createServiceEndpoints(proto, machine, port, VM, restPath);
-
-            return response;
+            return createServiceEndpoints(proto, machine, port, VM, restPath);
 
         } // Load
 
@@ -1157,8 +1148,7 @@ namespace Oblafen.Platform.Core.Server.Sites
 
                         Logger.logFatal(this,
                             Strings.GetString, "WCFServiceProviderSiteNoServiceAssembly");
-                        AppResponse appServerResponse = localFatal(this, "no service assembly name");
-                        return appServerResponse;
+                        return localFatal(this, "no service assembly name");
                     }
 
 
@@ -1169,9 +1159,8 @@ namespace Oblafen.Platform.Core.Server.Sites
                     AssemblyDescription serviceAssembly = getServiceAssembly(serviceAssemblyName);
                     if (serviceAssembly == null)
                     {
-                        AppResponse appServerResponse = localFatal(this,
+                        return localFatal(this,
                             "cannot load assembly " + serviceAssemblyName);
-                        return appServerResponse;
                     }
 
                     String serviceClassName = getServiceProviderClassName();
@@ -1180,8 +1169,7 @@ namespace Oblafen.Platform.Core.Server.Sites
 
                         Logger.logFatal(this,
                             Strings.GetString, "WCFServiceProviderSiteNoServiceClassName");
-                        AppResponse appServerResponse = localFatal(this, "no service class name");
-                        return appServerResponse;
+                        return localFatal(this, "no service class name");
                     }
                     string serviceLdapName = getServiceProviderClassLdapName();
                     // Names longer than 64 characters are accepted only when a separate LdapName
@@ -1228,8 +1216,7 @@ namespace Oblafen.Platform.Core.Server.Sites
 
                         Logger.logFatal(this,
                             Strings.GetString, "WCFServiceProviderSiteNoInterfaceContract");
-                        AppResponse appServerResponse = localFatal(this, "no interface contract");
-                        return appServerResponse;
+                        return localFatal(this, "no interface contract");
                     }
                     string contractLdapName = serviceInterfaceInfo.LdapName;
 
@@ -1288,12 +1275,10 @@ namespace Oblafen.Platform.Core.Server.Sites
                             Strings.GetString, "WCFServiceProviderSiteCannotCreateHost_1", serviceClassName);
                         if (_fatalResponse != null)
                         {
-                            AppResponse appServerResponse = localFatal(this, _fatalResponse.GetError());
-                            return appServerResponse;
+                            return localFatal(this, _fatalResponse.GetError());
                         }
-                        AppResponse badResponse = localFatal(this,
+                        return localFatal(this,
                             "failed to create service host for " + _serviceClassType);
-                        return badResponse;
                     }
                     URLList.Add(serviceEndpointPath);
                     // Proxy entries and LDAP names are recorded only on the first attempt, so a
@@ -1324,9 +1309,8 @@ namespace Oblafen.Platform.Core.Server.Sites
                                 Logger.logFatal(this,
                                     Strings.GetString, "WCFServiceProviderSiteCannotAddProxyInfo_2", serviceEndpointPath,
                                     contractName);
-                                AppResponse badResponse = localFatal(this,
+                                return localFatal(this,
                                     "failed to create proxy innfo object for " + contractName);
-                                return badResponse;
                             }
                         }
                         catch (Exception ex)
@@ -1335,9 +1319,8 @@ namespace Oblafen.Platform.Core.Server.Sites
                             Logger.logFatal(this,
                                 Strings.GetString, "WCFServiceProviderSiteCannotAddProxyInfo_3", serviceEndpointPath,
                                 contractName, ex.Message);
-                            AppResponse badResponse = localFatal(this,
+                            return localFatal(this,
                                 "failed to create proxy innfo object for " + contractName);
-                            return badResponse; ;
                         }
 
                     }
@@ -1350,8 +1333,7 @@ namespace Oblafen.Platform.Core.Server.Sites
 
                     Logger.logFatal(this,
                         Strings.GetString, "WCFServiceProviderSiteNoEndpoints");
-                    AppResponse appServerResponse = localFatal(this, "no service endpoints specified ");
-                    return appServerResponse;
+                    return localFatal(this, "no service endpoints specified ");
                 }
                 if (host == null)
                 {
@@ -1380,9 +1362,8 @@ namespace Oblafen.Platform.Core.Server.Sites
 
                     Logger.logFatal(this,
                         Strings.GetString, "WCFServiceProviderSiteOpenHostFailed_1", ex.Message);
-                    AppResponse appServerResponse = localFatal(this,
+                    return localFatal(this,
                         "service host open create failed " + ex.Message);
-                    return appServerResponse;
                 }
                 break;
             } // for attempt
@@ -1445,8 +1426,7 @@ namespace Oblafen.Platform.Core.Server.Sites
         {
             if (_siteInfo == null)
                 return new AppResponse(false, "no site info object");
-            IResponse result = _siteInfo.Validate();
-            return result;
+            return _siteInfo.Validate();
         }
 
         /// <summary>

@@ -150,8 +150,7 @@ namespace Oblafen.Platform.Core.Server.Sites
                 Logger.logFatal(site, Strings.GetString, "WCFServiceProviderSiteCannotGetBinding_1", protocol);
                 host.Close();
                 site.Host = null;
-                host = null;
-                return host;
+                return null;
             }
 
             try
@@ -165,8 +164,7 @@ namespace Oblafen.Platform.Core.Server.Sites
                     serviceContractDescription.ContractType.Name, e.Message);
                 host.Close();
                 site.Host = null;
-                host = null;
-                return host;
+                return null;
             }
             return host;
         }
