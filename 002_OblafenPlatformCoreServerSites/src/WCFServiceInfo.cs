@@ -124,9 +124,8 @@ namespace Oblafen.Platform.Core.Server.Sites
             set 
             {
                 // A null value throws here, since it is enumerated without a check.
-                var items = value;
                 _interfaceInfos = new List<WCFServiceInterfaceInfo>();
-                foreach (WCFServiceInterfaceInfo item in items)
+                foreach (WCFServiceInterfaceInfo item in value)
                 {
                     _interfaceInfos.Add(item);
                 }

@@ -135,16 +135,14 @@ namespace Oblafen.Platform.Core.Server.Sites
                 {
                     _assemblies = new AssemblyList();
                 }
-                List<string> loadedAssemblies = _assemblies;
-                return loadedAssemblies.ToArray();
+                return _assemblies.ToArray();
             }
             set 
             {
                 // Each name is added one by one; a failed add records a fatal error but the
                 // remaining names are still added.
-                string[] assemblies = value;
                 _assemblies = new AssemblyList();
-                foreach (string assemblyName in assemblies)
+                foreach (string assemblyName in value)
                 {
                     var ir = _assemblies.AddAssembly(assemblyName);
                     if (!ir.GetStatus())
