@@ -256,16 +256,13 @@ namespace Oblafen.Platform.Core.Expressions.Engine
 				throw new ExpressionNotParsedException();
 			}
 
-			object value;
 			ExpressionVariableCollection variables = expression.Variables;
 			foreach (ExpressionVariable variable in variables)
 			{
 				variable.Value = _expressionVariableProviderManager.GetVariableValue(variable.Id);
 			}
 
-			value = expression.Evaluate(targetType);
-
-			return value;
+			return expression.Evaluate(targetType);
 		}
 
 		public string SaveToXml(Expression expression)

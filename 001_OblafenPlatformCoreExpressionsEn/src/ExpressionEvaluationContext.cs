@@ -159,8 +159,7 @@ namespace Oblafen.Platform.Core.Expressions.Engine
             // Therefore, the first 'SubId' will be the parsed name - which will
             // correspond to the VariableContext name.  The subsequent subIds
             // will be a series of property names of the previous sub-id.
-            string returnName = id.TopLevelSubId;
-            return returnName;
+            return id.TopLevelSubId;
         }
 
         public Type GetVariableType(ExpressionVariableId id)
