@@ -39,10 +39,10 @@ namespace Oblafen.Platform.Core.Expressions.Engine.Operators
                         // The left operand's time zone is captured so the result keeps that zone
                         // after subtracting in UTC.
                         TimeZoneInfo dt1Timezone = DateAndTimeTypeHelper.GetTimeZone(values[0]);
-                        TimeSpan dt2 = DateAndTimeTypeHelper.GetTimeSpan(values[1]);
+                        TimeSpan ts = DateAndTimeTypeHelper.GetTimeSpan(values[1]);
                         // Subtracting in UTC and then converting back keeps the arithmetic correct
                         // across daylight saving changes.
-                        return DateAndTimeTypeHelper.PrepareDateTimeValue(dt1.Subtract(dt2), dt1Timezone);
+                        return DateAndTimeTypeHelper.PrepareDateTimeValue(dt1.Subtract(ts), dt1Timezone);
 
                     }
                 }
