@@ -569,6 +569,32 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
         }
 
         /// <summary>
+        /// Walks the equipment path of the address from the equipment root by exact,
+        /// case-sensitive display-name match. Returns null when the root was never found or a
+        /// segment did not match.
+        /// </summary>
+        private INode FindEquipmentNode(PropertyAddress prop)
+        {
+            INode node = _equipmentNode;
+            for (int i = 0; node != null && i < prop.EquipmentInstanceElements.Length; i++)
+            {
+                string elementName = prop.EquipmentInstanceElements[i];
+                INode parent = node;
+                node = null;
+                foreach (INode n in parent.Nodes())
+                {
+                    String displayName = n.DisplayName();
+                    if (displayName.CompareTo(elementName) == 0)
+                    {
+                        node = n;
+                        break;
+                    }
+                }
+            }
+            return node;
+        }
+
+        /// <summary>
         /// Walks the equipment path by exact, case-sensitive display-name match. A missing segment
         /// ends the walk and fails the check.
         /// </summary>
@@ -582,23 +608,7 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
                     return false;
                 }
                 PropertyAddress prop = new PropertyAddress(Name);
-                INode node = _equipmentNode;
-                for (int i = 0; node != null && i < prop.EquipmentInstanceElements.Length; i++)
-                {
-                    string elementName = prop.EquipmentInstanceElements[i];
-                    INode parent = node;
-                    node = null;
-                    foreach (INode n in parent.Nodes())
-                    {
-                        String displayName = n.DisplayName();
-                        if (displayName.CompareTo(elementName) == 0)
-                        {
-                            node = n; 
-                            break;
-                        }                        
-                    }
-                }
-                // node is null here when the root was never found or a segment did not match.
+                INode node = FindEquipmentNode(prop);
                 if (node == null)
                 {
                     return false;
@@ -633,22 +643,7 @@ namespace Oblafen.Platform.OPC.PlatformOPCConnector
                 }
 
                 PropertyAddress prop = new PropertyAddress(Name);
-                INode node = _equipmentNode;
-                for (int i = 0; node != null && i < prop.EquipmentInstanceElements.Length; i++)
-                {
-                    string elementName = prop.EquipmentInstanceElements[i];
-                    INode parent = node;
-                    node = null;
-                    foreach (INode n in parent.Nodes())
-                    {
-                        String displayName = n.DisplayName();
-                        if (displayName.CompareTo(elementName) == 0)
-                        {
-                            node = n;
-                            break;
-                        }
-                    }
-                }
+                INode node = FindEquipmentNode(prop);
                 if (node == null)
                 {
                     return null;
